@@ -141,8 +141,8 @@ public class MenuButton : MonoBehaviour
 				}
 				else
 				{
-					Menu_LevelSelect.show();
 					GoogleAnalytics.recordEvent ("Level Exited: "+Menu_LevelSelect.currentLevelID);
+					Menu_LevelSelect.show();
 				}
 			}
 			
