@@ -87,9 +87,11 @@ public static class Host
 					throw new FormatException();
 			}
 		}
-		catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+		catch (Exception e)
 		{
-			Console.WriteLine("usage: click X Y | touch X Y | key Escape|Return|Space|R|F6 | loaded | finish | crash | enjoy (X 0 to 800, Y 0 to 480 from the bottom)");
+			// A command that can't be read prints the usage; what the game throws is printed as Unity's console does.
+			bool unread = e is FormatException || e is ArgumentException || e is IndexOutOfRangeException;
+			Console.WriteLine(unread ? "usage: click X Y | touch X Y | key Escape|Return|Space|R|F6 | loaded | finish | crash | enjoy (X 0 to 800, Y 0 to 480 from the bottom)" : e.ToString());
 			return;
 		}
 		run(30);
