@@ -61,6 +61,11 @@ public class IASConnect : MonoBehaviour
 
 	static void reset() 
 	{
+		if (jsonWWW != null)
+		{
+			jsonWWW.Dispose();
+		}
+		
 		clearDownloadedAdverts();
 
 		initialised = false;
@@ -72,6 +77,13 @@ public class IASConnect : MonoBehaviour
 	static void  clearDownloadedAdverts()
 	{	
 		has_downloaded_adverts = false;
+		
+		if (downloadedAdverts != null)
+		{
+			foreach (IASAdvert thisAd in downloadedAdverts) Destroy(thisAd.gameObject);
+			foreach (IASAdvert thisAd in pendingAdverts) Destroy(thisAd.gameObject);
+		}
+		
 		downloadedAdverts = new List<IASAdvert>();
 		pendingAdverts = new List<IASAdvert>();
 	}
@@ -112,12 +124,10 @@ public class IASConnect : MonoBehaviour
 			if (jsonWWW != null && waitingForJSON)
 			{
 				// Progress reaches 1 on both success and failure, so a failed request lands in
-				// parseJSON with whatever text came back.
+				// parseJSON with whatever text came back; parseJSON stops the waiting once the list is read.
 				if (jsonWWW.progress == 1)
 				{
 					initialised = true;
-					
-					waitingForJSON = false;
 					
 					quickDebug("IASConnect - downloaded JSON data");
 					
@@ -154,9 +164,17 @@ public class IASConnect : MonoBehaviour
 	{	
 		quickDebug("IASConnect - parsing data "+inString);
 		
-		JsonData jd = JsonMapper.ToObject(inString);
+		AdList temppers = null;
 		
-		AdList temppers = LitJson.JsonMapper.ToObject<AdList> (inString);
+		try
+		{
+			JsonData jd = JsonMapper.ToObject(inString);
+			
+			temppers = LitJson.JsonMapper.ToObject<AdList> (inString);
+		}
+		catch (JsonException)
+		{
+		}
 		
 		if (temppers != null && temppers.slots != null) 
 		{			
@@ -171,6 +189,10 @@ public class IASConnect : MonoBehaviour
 		else 
 		{
 			quickDebug("IASConnect - JSON Parsing failed. Oh noes.");
+			
+			// Still waiting, with no request: the next lookup that misses downloads the list again.
+			jsonWWW.Dispose();
+			jsonWWW = null;
 		}
 		
 	}
@@ -206,11 +228,10 @@ public class IASConnect : MonoBehaviour
 			}
 		}
 		
-		// A lookup that misses while the JSON is still outstanding restarts the whole download,
-		// dropping any adverts already held.
+		// A lookup that misses after the list failed to download starts the download again.
 		if (initialised)
 		{
-			if (waitingForJSON)
+			if (waitingForJSON && jsonWWW == null)
 			{
 				reset();
 			}

@@ -24,10 +24,10 @@ public class MoreGamesButton : MonoBehaviour
 	{
 		if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer) 
 		{
-			// Triggers on every frame a touch is inside, with no release check.
+			// Triggers once a tap, on the frame a touch begins inside.
 			foreach (Touch thisTouch in Input.touches)
 			{
-				if (this.GetComponent<GUITexture>().HitTest(thisTouch.position))
+				if (thisTouch.phase == TouchPhase.Began && this.GetComponent<GUITexture>().HitTest(thisTouch.position))
 				{
 					return true;
 				}

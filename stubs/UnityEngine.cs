@@ -8,6 +8,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -227,12 +228,19 @@ namespace UnityEngine
 		static HttpClient client = new HttpClient();
 		
 		Task<byte[]> download;
+		CancellationTokenSource cancel = new CancellationTokenSource();
 		
 		public WWW(string url)
 		{
 			string host = Environment.GetEnvironmentVariable("WWW_HOST");
 			Uri address = new Uri(url);
-			download = client.GetByteArrayAsync(host == null ? url : address.Scheme + "://" + host + address.PathAndQuery);
+			download = client.GetByteArrayAsync(host == null ? url : address.Scheme + "://" + host + address.PathAndQuery, cancel.Token);
+		}
+		
+		// Stops the download if it is still going.
+		public void Dispose()
+		{
+			cancel.Cancel();
 		}
 		
 		public float progress

@@ -339,8 +339,9 @@ public class GameTests : IClassFixture<LaunchedGame>
 		Assert.False(IASConnect.isSlotAvailable("2"));
 	}
 	
-	// After 30 minutes the list is downloaded again; from a closed port, or as a list that cannot be
-	// read, it gives no banner.
+	// After 30 minutes the list is downloaded again, and a lookup while it downloads leaves the download
+	// going; from a closed port, or as a list that cannot be read, it gives no banner, and the next
+	// lookup downloads it again.
 	[Fact]
 	public void advertListIsDownloadedAgainAfterThirtyMinutes()
 	{
@@ -358,13 +359,17 @@ public class GameTests : IClassFixture<LaunchedGame>
 				Environment.SetEnvironmentVariable("WWW_HOST", address);
 				WWW before = IASConnect.jsonWWW;
 				Assert.Null(IASConnect.advertFromID("1"));
-				Assert.NotSame(before, IASConnect.jsonWWW);
-				until(() => IASConnect.jsonWWW.progress == 1);
+				WWW asked = IASConnect.jsonWWW;
+				Assert.NotSame(before, asked);
+				Assert.False(IASConnect.isSlotAvailable("1"));
+				Assert.Same(asked, IASConnect.jsonWWW);
+				until(() => asked.progress == 1);
 				level(1);
 				play("finish");
 				Assert.False(shown("Banner"));
 			}
 			Environment.SetEnvironmentVariable("WWW_HOST", LaunchedGame.address);
+			until(() => IASConnect.isSlotAvailable("1"));
 			thirtyMinutes();
 			Assert.Null(IASConnect.advertFromID("1"));
 			adverts();
