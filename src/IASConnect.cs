@@ -164,23 +164,21 @@ public class IASConnect : MonoBehaviour
 	{	
 		quickDebug("IASConnect - parsing data "+inString);
 		
-		AdList temppers = null;
+		AdList adList = null;
 		
 		try
 		{
-			JsonData jd = JsonMapper.ToObject(inString);
-			
-			temppers = LitJson.JsonMapper.ToObject<AdList> (inString);
+			adList = JsonMapper.ToObject<AdList> (inString);
 		}
 		catch (JsonException)
 		{
 		}
 		
-		if (temppers != null && temppers.slots != null) 
+		if (adList != null && adList.slots != null) 
 		{			
 			waitingForJSON = false;
 			
-			foreach (AdStruct thisStruct in temppers.slots)
+			foreach (AdStruct thisStruct in adList.slots)
 			{
 				downloadAdvert(thisStruct);
 			}
@@ -261,30 +259,28 @@ public class IASConnect : MonoBehaviour
 						Persistent.self.adTexture.texture = null;
 					}
 					
-					if (fuddle != null)
+					if (advertTexture != null)
 					{
-						DestroyImmediate(fuddle);
+						DestroyImmediate(advertTexture);
 					}
 					
 					// A fresh texture is built on each call; the previous one is destroyed first
 					// so textures do not pile up.
-					fuddle = new Texture2D(40,40,TextureFormat.RGB24,false);
+					advertTexture = new Texture2D(40,40,TextureFormat.RGB24,false);
 					
-					tempAdvert.myLoader.LoadImageIntoTexture(fuddle);
+					tempAdvert.myLoader.LoadImageIntoTexture(advertTexture);
 				
-					Persistent.self.adTexture.texture = fuddle;
-					
-					GUITexture temptex = Persistent.self.adTexture;
+					Persistent.self.adTexture.texture = advertTexture;
 					
 					if (bottomLeft) 
 					{
 						// GUITexture positions are in viewport units, so 0.2 and 0.5 mean
 						// fractions of the screen.
-						temptex.transform.localPosition = new Vector3(0.2f, 0.5f, 0.0f);
+						Persistent.self.adTexture.transform.localPosition = new Vector3(0.2f, 0.5f, 0.0f);
 					}
 					else
 					{
-						temptex.transform.localPosition = new Vector3(0.5f,0.2f, 0.0f);
+						Persistent.self.adTexture.transform.localPosition = new Vector3(0.5f,0.2f, 0.0f);
 					}
 					
 					AdvertButton.adURL = tempAdvert.getLinkURL();
@@ -355,11 +351,11 @@ public class IASConnect : MonoBehaviour
 
 		if (possibles.Count > 0 )
 		{
-			int temp = UnityEngine.Random.Range(0, possibles.Count);
+			int index = UnityEngine.Random.Range(0, possibles.Count);
 			
-			quickDebug("getRandomSlot - returning index "+temp+" of "+possibles.Count+" : "+possibles[temp]);
+			quickDebug("getRandomSlot - returning index "+index+" of "+possibles.Count+" : "+possibles[index]);
 			
-			return possibles[temp];
+			return possibles[index];
 		}
 
 		// Callers treat an empty string as no slot available.
@@ -368,7 +364,7 @@ public class IASConnect : MonoBehaviour
 
 	//////////////////////////////////////////////////
 
-	static Texture2D fuddle;
+	static Texture2D advertTexture;
 	static bool has_added_when_available;
 
 	public static IASAdvert advertFromID(string inString)
