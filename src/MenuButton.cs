@@ -36,8 +36,7 @@ public class MenuButton : MonoBehaviour
 		
 		if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer) 
 		{
-			// The naming is inverted: foundTouch is false when a touch is inside the button.
-			bool foundTouch = true;
+			bool noTouchInside = true;
 			
 			int thisNumTouches = Input.touches.Length;
 			
@@ -45,11 +44,11 @@ public class MenuButton : MonoBehaviour
 			{
 				if (this.GetComponent<GUITexture>().HitTest(thisTouch.position))
 				{
-					foundTouch = false;
+					noTouchInside = false;
 				}
 			}
 			
-			if (foundTouch == false)
+			if (noTouchInside == false)
 			{
 				wasDownInside = true;
 			}
@@ -65,7 +64,7 @@ public class MenuButton : MonoBehaviour
 				return true;
 			}	
 			
-			if (foundTouch == true)
+			if (noTouchInside == true)
 			{
 				wasDownInside = false;
 			}
