@@ -166,17 +166,17 @@ public class MenuButton : MonoBehaviour
 				if (fastButton) 	
 				{
 					Persistent.setGraphicsFast();
-					Menu_Intro.gogo 	();
+					Menu_Intro.goToLevelSelect();
 				}
 				if (fancyButton)    
 				{
 					Persistent.setGraphicsFancy();
-					Menu_Intro.gogo 	();
+					Menu_Intro.goToLevelSelect();
 				}
 				if (bikiniButton)   
 				{
 					Persistent.setGraphicsBikini();
-					Menu_Intro.gogo 	();
+					Menu_Intro.goToLevelSelect();
 				}
 			}			
 		}

@@ -73,12 +73,12 @@ public class Menu_Intro : MonoBehaviour
 	
 	/////////////////////////////////////////
 	
-	public static void gogo()
+	public static void goToLevelSelect()
 	{
-		if (self != null) self.gogogo();
+		if (self != null) self.openLevelSelect();
 	}
 	
-	void gogogo()
+	void openLevelSelect()
 	{
 		levelSelect.SetActive(true);
 		
