@@ -152,7 +152,7 @@ public class MenuButton : MonoBehaviour
 			if (yesRateButton)  
 			{
 				Application.OpenURL(Persistent.rateURL);
-				Menu_LevelSelect .show			();
+				Menu_LevelSelect.show();
 			}
 			
 			if (moreGamesButton) 
@@ -197,9 +197,9 @@ public class MenuButton : MonoBehaviour
 		{
 			// Level 20 is the last level; after it the player goes back to level select.
 			if (Menu_LevelSelect.currentLevelID != 20)
-						Menu_LevelSelect.nextLevel();
+				Menu_LevelSelect.nextLevel();
 			else
-			Menu_LevelSelect.show		();
+				Menu_LevelSelect.show();
 		}
 	}
 	
