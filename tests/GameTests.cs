@@ -126,7 +126,7 @@ public class GameTests : IClassFixture<LaunchedGame>
 		for (int i = 0; i <= 30 * 60 * 60; i++) Application.frame();
 	}
 	
-	////////////////////////////////////////	one test a job
+	////////////////////////////////////////	the screens and buttons
 	
 	[Fact]
 	public void launchCountsAndShowsTheIntro()
